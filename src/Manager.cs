@@ -180,7 +180,7 @@ public class Manager : MonoBehaviour {
                 if (mov[p] == '-') {
                     tamany = GameObject.Find("Base" + baseO.ToString()).GetComponent<Base>().retTropes() - 1;
                     Debug.Log((GameObject.Find("Base" + baseO.ToString()).GetComponent<Base>().retTropes() - 1).ToString());
-                    p += 3;
+                    p += 1;
                 }
                 else if (mov[p + 1] == '-') {
                     tamany = mov[p] - '0';

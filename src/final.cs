@@ -15,8 +15,6 @@ public class final : MonoBehaviour {
         string winner = PlayerPrefs.GetString("winner");
         int winnerNum = PlayerPrefs.GetInt("winnerNum");
 
-        winnerNum = 1; //debug
-
         endText.text = winner+" IS THE CUBE CONQUEROR";
         GameObject a = Instantiate(tanks[winnerNum]);
         a.GetComponent<tropa>().enabled = false;

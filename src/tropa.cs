@@ -133,6 +133,7 @@ public class tropa : MonoBehaviour {
                     int i = enemic.gameObject.GetComponent<tropa>().retTropes();
                     enemic.gameObject.GetComponent<tropa>().actTropes(i - tropes);             //tropes[enemic] - tropa[jaobjecte]
                     this.actTropes(tropes - i);                                                //tropes[t] = tropes[enemic] - tropes[t]
+                    enemic.gameObject.GetComponent<tropa>().frenant = false;                   //el combat compta per als dos: l'enemic no el repeteix
                     frenant = false;
                 }
                 else {
