@@ -137,24 +137,23 @@ public static class Program
         double abans = 0;
         while (true)
         {
+            // One click a frame; the screen is printed after the frame, once a scene load has taken effect.
             Thread.Sleep(20);
+            bool clic = linies.TryDequeue(out string ordre);
+            switch (ordre)
+            {
+                case "sortir": return;
+                case "codi": Object.FindObjectOfType<menu>()?.crearCodi(); break;
+                case "comencar": Object.FindObjectOfType<menu>()?.comencarPartida(); break;
+                case "debug1": Object.FindObjectOfType<Manager>()?.DebugButton(); break;
+                case "debug2": Object.FindObjectOfType<Manager>()?.DebugButton2(); break;
+                case "menu": Object.FindObjectOfType<final>()?.returnMenu(); break;
+            }
             double ara = rellotge.Elapsed.TotalSeconds;
             Engine.Frame((float)(ara - abans));
             abans = ara;
-            while (linies.TryDequeue(out string ordre))
-            {
-                if (ordre == "sortir")
-                    return;
-                switch (ordre)
-                {
-                    case "codi": Object.FindObjectOfType<menu>()?.crearCodi(); break;
-                    case "comencar": Object.FindObjectOfType<menu>()?.comencarPartida(); break;
-                    case "debug1": Object.FindObjectOfType<Manager>()?.DebugButton(); break;
-                    case "debug2": Object.FindObjectOfType<Manager>()?.DebugButton2(); break;
-                    case "menu": Object.FindObjectOfType<final>()?.returnMenu(); break;
-                }
+            if (clic)
                 Console.WriteLine("--- pantalla ---" + Environment.NewLine + Escenes.Pantalla() + Environment.NewLine + "---");
-            }
         }
     }
 }
