@@ -77,7 +77,6 @@ namespace UnityEngine
         public static Color green => new Color(0, 1, 0);
         public static Color white => new Color(1, 1, 1);
         public static Color black => new Color(0, 0, 0);
-        public override string ToString() => $"RGBA({r:0.00}, {g:0.00}, {b:0.00}, {a:0.00})";
     }
 
     public static class Time
