@@ -12,7 +12,7 @@ public class ReglesTests
             Post("move.php", "codiP", codi, "codiJ", jugadors[i], "moviment", moviments[i]);
     }
 
-    // Player, origin base, destination and troops of each unit on its way.
+    // Player, destination and troops of each unit on its way.
     static string Enviades() => string.Join(" ", Tropes.OrderBy(t => t.jugador).Select(t => $"{t.jugador}:{t.returnDest()}x{t.retTropes()}"));
 
     [Fact]
