@@ -215,7 +215,6 @@ namespace UnityEngine
                 copies[c] = copy;
             }
             clone.transform.children = new List<Transform>();
-            clone.transform.parent = null;
             clone.transform.parent = parent;
             foreach (Transform child in original.transform.children)
                 Clone(child.gameObject, clone.transform, copies);
