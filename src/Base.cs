@@ -119,7 +119,7 @@ public class Base : MonoBehaviour
         }
         else if (tropes==0){
           // An exact tie leaves the base with no troops and owner 0.
-          jugador=0;
+          actJugador(0);
         }
       }
       actualitzarText();
@@ -141,7 +141,7 @@ public class Base : MonoBehaviour
     // turns the label's forward axis away from the camera.
     Vector3 posicioCam=2*this.gameObject.transform.position-GameObject.Find("Main Camera").transform.position;
     textTropes.transform.LookAt(new Vector3(posicioBase.x,posicioCam.y,posicioCam.z));
-    textTropes.transform.localRotation=Quaternion.Euler(70,textTropes.transform.rotation.y,textTropes.transform.rotation.z);
+    textTropes.transform.localRotation=Quaternion.Euler(70,textTropes.transform.rotation.eulerAngles.y,textTropes.transform.rotation.eulerAngles.z);
     // Slot 0 stays unset; numBase 1 to 10 gives the labels A to J.
     lletres=new string[11];
     lletres[1]="A";

@@ -465,7 +465,7 @@ public class Manager : MonoBehaviour {
             t = 0;
         }
         if (started) {
-            if(t-t_r > 5) {
+            if(t_r > 5) {
                 this.stats();
             }
             if (!executant) {

@@ -129,7 +129,7 @@ public class tropa : MonoBehaviour {
                 velocitat -= acceleracioFrenada * Time.deltaTime;
             }
             else {//velocitat finalment és = 0//s'inicien els càlculs
-                if (!espera) {
+                if (!espera && enemic != null) {
                     int i = enemic.gameObject.GetComponent<tropa>().retTropes();
                     enemic.gameObject.GetComponent<tropa>().actTropes(i - tropes);             //tropes[enemic] - tropa[jaobjecte]
                     this.actTropes(tropes - i);                                                //tropes[t] = tropes[enemic] - tropes[t]

@@ -115,6 +115,14 @@ public class FeinesTests
         tropa t = Tropes[0];
         Assert.Equal((1, 5), (t.jugador, t.retTropes()));
         Assert.NotNull(Object.FindObjectOfType<WFX_LightFlicker>());
+        // A unit braking for an enemy that another unit destroys first drives on with its own troops.
+        Partida(2);
+        Gestor.desplegarTropa(2, 10, 1, 4, 'c');
+        Gestor.desplegarTropa(1, 1, 10, 6, 'c');
+        Frames(6);
+        Gestor.desplegarTropa(1, 1, 10, 3, 'c');
+        FinsQue(() => Tropes.Length == 2 && Tropes.All(u => !u.frenant));
+        Assert.Equal(new[] { 2, 3 }, Tropes.Select(u => u.retTropes()).OrderBy(n => n));
     }
 
     [Fact]
@@ -138,6 +146,10 @@ public class FeinesTests
         Assert.Equal(Base(1).retTropes() + 5 + "", Gestor.tropesText[0].text);
         Assert.Equal(new[] { true, false }, Gestor.crowns.Take(2).Select(c => c.activeSelf));
         Assert.False(Gestor.hud[2].activeSelf);
+        // A base emptied by a departure no longer counts, before the unit arrives anywhere.
+        Gestor.desplegarTropa(1, 2, 1, 5, 'c');
+        FinsQue(() => Gestor.perceText[0].text == "10%");
+        Assert.NotEmpty(Tropes);
     }
 
     [Fact]

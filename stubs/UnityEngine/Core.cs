@@ -12,6 +12,14 @@ namespace UnityEngine
     public class Object
     {
         public string name;
+        internal bool gone;
+
+        // A destroyed object, or a part of one, equals null, as in the engine.
+        static bool Gone(Object o) => o is null || (o is Component c ? c.gameObject.gone : o.gone);
+        public static bool operator ==(Object a, Object b) => Gone(a) || Gone(b) ? Gone(a) && Gone(b) : ReferenceEquals(a, b);
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public override bool Equals(object o) => base.Equals(o);
+        public override int GetHashCode() => base.GetHashCode();
 
         // Clones a GameObject with its children and components; fields of the copies that point into the
         // original's hierarchy point at the clone's own parts.
@@ -180,11 +188,15 @@ namespace UnityEngine
                     routines.Remove(r);
             Triggers();
             foreach (GameObject o in destroyed.SelectMany(Tree).ToList())
+            {
                 objects.Remove(o);
+                o.gone = true;
+            }
             destroyed.Clear();
             if (sceneToLoad is int n)
             {
                 sceneToLoad = null;
+                objects.ForEach(o => o.gone = true);
                 objects.Clear();
                 routines.Clear();
                 touching.Clear();

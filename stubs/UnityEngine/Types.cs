@@ -58,6 +58,14 @@ namespace UnityEngine
         // Degrees; turned about z, then x, then y.
         public static Quaternion Euler(float x, float y, float z) => Axis(y, 0, 1, 0) * Axis(x, 1, 0, 0) * Axis(z, 0, 0, 1);
 
+        // Degrees from 0 to 360, in the order Euler takes them.
+        public Vector3 eulerAngles => new Vector3(
+            Degrees(MathF.Asin(Math.Clamp(2 * (w * x - y * z), -1f, 1f))),
+            Degrees(MathF.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y))),
+            Degrees(MathF.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z))));
+
+        static float Degrees(float radians) => (radians * 180f / MathF.PI + 360f) % 360f;
+
         // The turn whose forward (0, 0, 1) points along the given direction, keeping up above.
         public static Quaternion LookRotation(Vector3 forward)
         {
