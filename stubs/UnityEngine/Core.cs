@@ -184,7 +184,7 @@ namespace UnityEngine
             foreach (MonoBehaviour b in Behaviours().Where(b => b.started))
                 Call(b, "Update");
             foreach (Routine r in resumed)
-                if (!objects.Contains(r.owner) || !Step(r))
+                if (r.owner.gone || !Step(r))
                     routines.Remove(r);
             Triggers();
             foreach (GameObject o in destroyed.SelectMany(Tree).ToList())
@@ -243,7 +243,7 @@ namespace UnityEngine
         // Start, Update and OnTriggerEnter are private in the scripts: found by name, as the engine does.
         static void Call(MonoBehaviour b, string method, params object[] args)
         {
-            if (!objects.Contains(b.gameObject) || !b.gameObject.activeInHierarchy)
+            if (b.gameObject.gone || !b.gameObject.activeInHierarchy)
                 return;
             try { b.GetType().GetMethod(method, Fields)?.Invoke(b, args); }
             catch (TargetInvocationException e) { Console.WriteLine(e.InnerException); }
