@@ -171,9 +171,3 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(int sceneBuildIndex) => Engine.sceneToLoad = sceneBuildIndex;
     }
 }
-
-// Empty but for a hidden type, so that the namespace exists for `using Unity.Profiling;`.
-namespace Unity.Profiling
-{
-    static class Namespace { }
-}
