@@ -348,7 +348,7 @@ public class Manager : MonoBehaviour {
             Vector3 pO = new Vector3(bO.transform.position.x,alt, bO.transform.position.z);
             Vector3 pD = GameObject.Find("Base" + baseDesti.ToString()).transform.position;
             pD = new Vector3(pD.x,pO.y,pD.z);
-            prefab = Instantiate(prefab) as GameObject;
+            prefab = Instantiate(prefab);
             prefab.transform.position = pO;//a la posició de bO cal canviar la y a la que es necessiti
 
             prefab.transform.LookAt(pD);

@@ -110,7 +110,7 @@ public class tropa : MonoBehaviour {
         if(tropes <= 0 && !isdead) {
             isdead = true;
             Debug.Log("Hem mort!");
-            GameObject exp = Instantiate(explosio) as GameObject;
+            GameObject exp = Instantiate(explosio);
             if(tipus == 't') {
                 exp.transform.position = new Vector3(gameObject.transform.position.x, gameObject.transform.position.y, gameObject.transform.position.z);
                 exp.transform.localScale = new Vector3(10, 10, 10);
@@ -157,7 +157,7 @@ public class tropa : MonoBehaviour {
     void aeri() { //funcionament unitats aèries                             
         if (tropes <= 0) {
             Debug.Log("Hem mort!");
-            GameObject exp = Instantiate(explosio) as GameObject;
+            GameObject exp = Instantiate(explosio);
             Debug.Log("Creant explosio");
             exp.transform.position = new Vector3(gameObject.transform.position.x, gameObject.transform.position.y, gameObject.transform.position.z);
             exp.transform.localScale = new Vector3(10, 10, 10);
