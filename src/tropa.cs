@@ -129,10 +129,10 @@ public class tropa : MonoBehaviour {
             }
             else {//velocitat finalment és = 0//s'inicien els càlculs
                 if (!espera && enemic != null) {
-                    int i = enemic.gameObject.GetComponent<tropa>().retTropes();
-                    enemic.gameObject.GetComponent<tropa>().actTropes(i - tropes);             //tropes[enemic] - tropa[jaobjecte]
-                    this.actTropes(tropes - i);                                                //tropes[t] = tropes[enemic] - tropes[t]
-                    enemic.gameObject.GetComponent<tropa>().frenant = false;                   //el combat compta per als dos: l'enemic no el repeteix
+                    int i = enemic.GetComponent<tropa>().retTropes();
+                    enemic.GetComponent<tropa>().actTropes(i - tropes);                        //tropes[enemic] - tropa[jaobjecte]
+                    this.actTropes(tropes - i);                                                //tropes[t] = tropes[t] - tropes[enemic]
+                    enemic.GetComponent<tropa>().frenant = false;                              //el combat compta per als dos: l'enemic no el repeteix
                     frenant = false;
                 }
                 else {
