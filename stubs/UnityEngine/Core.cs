@@ -242,7 +242,7 @@ namespace UnityEngine
         // Start, Update and OnTriggerEnter are private in the scripts: found by name, as the engine does.
         static void Call(MonoBehaviour b, string method, params object[] args)
         {
-            if (b.gameObject.gone || !b.gameObject.activeInHierarchy)
+            if (!b.gameObject.activeInHierarchy)
                 return;
             try { b.GetType().GetMethod(method, Fields)?.Invoke(b, args); }
             catch (TargetInvocationException e) { Console.WriteLine(e.InnerException); }
