@@ -69,8 +69,7 @@ public class FeinesTests
         var (codi, jugadors) = Partida(2);
         Assert.Equal("DEPLOYING IN", Gestor.countDown2.text);
         Assert.Matches("^([1-9]|10)$", Gestor.countDown.text);
-        Post("move.php", "codiP", codi, "codiJ", jugadors[0], "moviment", "1-2-5-a");
-        Post("move.php", "codiP", codi, "codiJ", jugadors[1], "moviment", "10-9-3-a");
+        Ordres(codi, jugadors, "1-2-5-a", "10-9-3-a");
         Ronda();
         Assert.Equal("...", Gestor.countDown.text);
         Assert.Equal(new[] { 1, 2 }, Tropes.Select(t => t.jugador).OrderBy(j => j));
@@ -83,7 +82,7 @@ public class FeinesTests
     public void ALegalOrderSendsItsUnitWithTheTroops()
     {
         var (codi, jugadors) = Partida(2);
-        Post("move.php", "codiP", codi, "codiJ", jugadors[0], "moviment", "1-2-5-a");
+        Ordres(codi, jugadors, "1-2-5-a");
         Ronda();
         tropa t = Assert.Single(Tropes);
         Assert.Equal("cotxeVermell(Clone)", t.gameObject.name);

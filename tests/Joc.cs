@@ -34,6 +34,13 @@ static class Joc
         return servidor.PostAsync(pagina, form).Result.Content.ReadAsStringAsync().Result;
     }
 
+    // Each player's next order, in the players' order.
+    public static void Ordres(string codi, string[] jugadors, params string[] moviments)
+    {
+        for (int i = 0; i < moviments.Length; i++)
+            Post("move.php", "codiP", codi, "codiJ", jugadors[i], "moviment", moviments[i]);
+    }
+
     public static void Carregar(int escena)
     {
         SceneManager.LoadScene(escena);

@@ -6,12 +6,6 @@ using static Joc;
 
 public class ReglesTests
 {
-    static void Ordres(string codi, string[] jugadors, params string[] moviments)
-    {
-        for (int i = 0; i < moviments.Length; i++)
-            Post("move.php", "codiP", codi, "codiJ", jugadors[i], "moviment", moviments[i]);
-    }
-
     // Player, destination and troops of each unit on its way.
     static string Enviades() => string.Join(" ", Tropes.OrderBy(t => t.jugador).Select(t => $"{t.jugador}:{t.returnDest()}x{t.retTropes()}"));
 
